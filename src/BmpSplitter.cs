@@ -55,13 +55,16 @@ namespace splitbmp
                     drawing.Width = slicer.Width = Math.Min(img.Width-slicer.X, 256);
                     drawing.Height = slicer.Height = Math.Min(img.Height-slicer.Y, 256);
 
-                    Bitmap bmp = new Bitmap(slicer.Width, slicer.Height, img.PixelFormat);
+                    // A palette format can't take a drawing surface, so those tiles are drawn in 32bpp.
+                    Bitmap bmp = new Bitmap(slicer.Width, slicer.Height, (img.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : img.PixelFormat);
                     Graphics gp = Graphics.FromImage(bmp);                        
                     
                     gp.DrawImage(img, drawing, slicer, GraphicsUnit.Pixel);
+                    gp.Dispose();
 
                     // The file name takes the column index first, then the row index.
                     bmp.Save(name+i+"_"+j+".bmp", System.Drawing.Imaging.ImageFormat.Bmp);
+                    bmp.Dispose();
                 }
             } catch(FileNotFoundException e) {
                     Console.WriteLine(e.Message+" image file could not be found.");

@@ -62,6 +62,13 @@ public class SplitterTests : IDisposable
     }
 
     [Fact]
+    public void SplitsPaletteImages() {
+        new Bitmap(300, 10, PixelFormat.Format8bppIndexed).Save(Path.Combine(dir, "img.bmp"), ImageFormat.Bmp);
+        Run("img.bmp");
+        Assert.Equal(new[] { "img.bmp", "img0_0.bmp", "img1_0.bmp" }, Files());
+    }
+
+    [Fact]
     public void ReportsBadArguments() {
         Assert.Contains("Invalid number of arguments.", Run(""));
         Assert.Empty(Files());
