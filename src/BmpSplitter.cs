@@ -20,20 +20,20 @@ namespace splitbmp
                 Image img = Image.FromFile(args[0]);
                 string name = Path.GetFileNameWithoutExtension(args[0]);
 
-                // rows counts tiles across the width and cols counts tiles down the height. These
+                // cols counts tiles across the width and rows counts tiles down the height. These
                 // counts round down until the remainder checks below add one for a partial edge
                 // tile.
-                int rows = img.Width / 256;
-                int cols = img.Height / 256;
+                int cols = img.Width / 256;
+                int rows = img.Height / 256;
 
                 int remWidth = img.Width % 256;
                 int remHeight = img.Height % 256;
 
                 if(remWidth != 0)
-                    rows++;
+                    cols++;
 
                 if(remHeight != 0)
-                    cols++;
+                    rows++;
 
                 Rectangle slicer = new Rectangle();
                 Rectangle drawing = new Rectangle();
@@ -43,10 +43,10 @@ namespace splitbmp
                 int i;
                 int j;
                 for(int count=0; count<rows*cols; count++) {
-                    // Tiles go left to right, then top to bottom. For a 600x300 image, rows is 3
-                    // and cols is 2, so count 4 gives j=1 and i=1.
-                    j = count/rows;
-                    i = count-j*rows;
+                    // Tiles go left to right, then top to bottom. For a 600x300 image, cols is 3
+                    // and rows is 2, so count 4 gives j=1 and i=1.
+                    j = count/cols;
+                    i = count-j*cols;
 
                     slicer.X = i*256;
                     slicer.Y = j*256;
